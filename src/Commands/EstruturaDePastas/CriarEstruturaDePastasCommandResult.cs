@@ -1,0 +1,7 @@
+namespace dormeLio.SAT.Updater.Manual.Commands.EstruturaDePastas
+{
+    public class CriarEstruturaDePastasCommandResult : CommandResult
+    {
+        public CriarEstruturaDePastasCommandResult() { }
+    }
+}
