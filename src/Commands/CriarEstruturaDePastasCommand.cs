@@ -1,5 +1,6 @@
 using dormeLio.SAT.Updater.Manual.Commands.EstruturaDePastas;
 using dormeLio.SAT.Updater.Manual.Configuration;
+using System;
 using System.IO;
 using System.Threading.Tasks;
 
@@ -13,21 +14,27 @@ namespace dormeLio.SAT.Updater.Manual.Commands
     {
         protected override async Task ExecuteCoreAsync(CriarEstruturaDePastasCommandResult result)
         {
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterVersionFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterExecutionTimeFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterZipFileFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.ExecutionLogFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterFilesFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.BackupFolder);
-            CheckIfFolderExistsAndCreate(ConfigurationConstants.AppConfigFolder);
+            try
+            {
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterVersionFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterExecutionTimeFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterZipFileFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.ExecutionLogFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.UpdaterFilesFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.BackupFolder);
+                CheckIfFolderExistsAndCreate(ConfigurationConstants.AppConfigFolder);
 
-            result.Success = true;
+                result.Success = true;
+            }
+            catch (Exception)
+            {
+                result.Success = false;
+            }
         }
 
         /// <summary>
-        /// IO errors are not ValidationException, so they escape ExecuteAsync instead of setting
-        /// Success to false.
+        /// IO errors are caught in ExecuteCoreAsync, which then leaves Success false.
         /// </summary>
         private void CheckIfFolderExistsAndCreate(string path)
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 
 namespace dormeLio.SAT.Updater.Manual.Configuration
@@ -56,7 +57,12 @@ namespace dormeLio.SAT.Updater.Manual.Configuration
         /// </summary>
         public static string UpdateFileName => "updater_v_" + UpdaterVersion + ".zip";
 
-        public static string UrlUpdateFile => $"https://updates.example/updater/{UpdateFileName}";
+        /// <summary>
+        /// Endereço base do servidor de updates, lido da configuração do programa (UrlServidorUpdate).
+        /// </summary>
+        public static string UrlServidorUpdate = ConfigurationManager.AppSettings["UrlServidorUpdate"];
+
+        public static string UrlUpdateFile => $"{UrlServidorUpdate}/updater/{UpdateFileName}";
 
         public static string UpdaterExecutionTimeFolder => Path.Combine(UpdaterVersionFolder, ExecutionTime);
 

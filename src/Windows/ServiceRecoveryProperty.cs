@@ -55,7 +55,7 @@ namespace dormeLio.SAT.Updater.Manual.Windows
                     // moves to the next pair.
                     actions[++i] = scAction.Delay;
                     i++;
-                    if (scAction.Type == (int)WIN32API.SC_ACTION_TYPE.SC_ACTION_REBOOT)
+                    if (scAction.Type == (int)SC_ACTION_TYPE.RebootComputer)
                     {
                         hasReboot = true;
                     }

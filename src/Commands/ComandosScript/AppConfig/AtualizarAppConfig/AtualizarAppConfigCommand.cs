@@ -58,7 +58,7 @@ namespace dormeLio.SAT.Updater.Manual.Commands.ComandosScript.AppConfig.Atualiza
 
                 // The download writes straight to the settings path, so the old file is gone once
                 // this succeeds.
-                var resultado = await new DownloadFileCommand("https://updates.example/api/" + assinaturaId + "/" + empresa + "/sat/config", this.PathAppConfig, true).ExecuteAsync();
+                var resultado = await new DownloadFileCommand(ConfigurationConstants.UrlServidorUpdate + "/api/" + assinaturaId + "/" + empresa + "/sat/config", this.PathAppConfig, true).ExecuteAsync();
 
                 if(resultado.Success)
                 {
