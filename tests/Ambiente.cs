@@ -25,6 +25,11 @@ namespace dormeLio.SAT.Updater.Manual.Tests
         public string Servidor => Path.Combine(Raiz, "srv");
         private string Programa => Path.Combine(Raiz, "bin");
 
+        /// <summary>
+        /// Passo do script que copia os arquivos do update para a instalação, substituindo os existentes.
+        /// </summary>
+        public const string CopiarParaInstalacao = @"{""nomeComando"":""copiarArquivosPasta"",""copiarArquivosPasta"":{""pastaOrigem"":""ConfigurationConstants.UpdaterFilesFolder"",""pastaDestino"":""CONFIGURATIONCONSTATNS.PATHENOTASINSTALL"",""substituirSeExistir"":true}}";
+
         public Ambiente(string versaoPreConfigurada = "")
         {
             Directory.CreateDirectory(Instalacao);

@@ -32,7 +32,7 @@ namespace dormeLio.SAT.Updater.Manual.Tests
                 {""nomeComando"":""pararExecutavel"",""pararExecutavel"":{""nomeExecutavel"":""dormeLio.SAT.UI.exe""}},
                 {""nomeComando"":""iniciarExecutavel"",""iniciarExecutavel"":{""caminhoExecutavel"":""/nao/existe"",""nomeExecutavel"":""nao.exe""}},
                 {""nomeComando"":""comandoDesconhecido""},
-                {""nomeComando"":""copiarArquivosPasta"",""copiarArquivosPasta"":{""pastaOrigem"":""ConfigurationConstants.UpdaterFilesFolder"",""pastaDestino"":""CONFIGURATIONCONSTATNS.PATHENOTASINSTALL"",""substituirSeExistir"":true}},
+                " + Ambiente.CopiarParaInstalacao + @",
                 {""nomeComando"":""atualizarAppConfig"",""atualizarAppConfig"":{""pathAppConfig"":""ConfigurationConstants.AppConfigOriginalFile""}}]}", "arquivo.dll");
             CopiaAnterior = Ambiente.IniciarProcesso("dormeLio.SAT.Updater.Manual");
 

@@ -8,8 +8,6 @@ namespace dormeLio.SAT.Updater.Manual.Tests
     /// </summary>
     public class ProgramaTests
     {
-        private const string CopiarParaInstalacao = @"{""nomeComando"":""copiarArquivosPasta"",""copiarArquivosPasta"":{""pastaOrigem"":""ConfigurationConstants.UpdaterFilesFolder"",""pastaDestino"":""CONFIGURATIONCONSTATNS.PATHENOTASINSTALL"",""substituirSeExistir"":true}}";
-
         [Fact]
         public void SemInstalacao_AvisaEAguardaEnter()
         {
@@ -111,7 +109,7 @@ namespace dormeLio.SAT.Updater.Manual.Tests
             using (var ambiente = new Ambiente())
             {
                 string falha = @"{""nomeComando"":""copiarArquivosPasta"",""copiarArquivosPasta"":{""pastaOrigem"":""/nao/existe"",""pastaDestino"":""/nao/existe""}}";
-                ambiente.Publicar("1.6.0", $@"{{""ignorarErrosScript"":{ignorarErrosScript.ToString().ToLower()},""comandos"":[{falha},{CopiarParaInstalacao}]}}", "arquivo.dll");
+                ambiente.Publicar("1.6.0", $@"{{""ignorarErrosScript"":{ignorarErrosScript.ToString().ToLower()},""comandos"":[{falha},{Ambiente.CopiarParaInstalacao}]}}", "arquivo.dll");
 
                 var (codigo, saida) = ambiente.Executar("", "autoRun", "specificVersion#1.6.0");
 
