@@ -63,7 +63,7 @@ namespace dormeLio.SAT.Updater.Manual
             // Valida se o Ralsatra está instalado
             string destinationFolder = ConfigurationConstants.PathRalsatraInstall;
 
-            if (!Directory.Exists(destinationFolder) && !File.Exists(Path.Combine(destinationFolder, "dormeLio.SAT.UI.exe")))
+            if (!Directory.Exists(destinationFolder) || !File.Exists(Path.Combine(destinationFolder, "dormeLio.SAT.UI.exe")))
             {
                 Titulo();
                 Console.WriteLine("Não foi encontrada a instalação do ralsaTra Cliente SAT. Por favor, utilize o instalador do ralsaTra para instalar o sistema.");

@@ -33,6 +33,7 @@ namespace dormeLio.SAT.Updater.Manual.Tests
         public Ambiente(string versaoPreConfigurada = "")
         {
             Directory.CreateDirectory(Instalacao);
+            File.WriteAllText(Path.Combine(Instalacao, "dormeLio.SAT.UI.exe"), "");
             Directory.CreateDirectory(Programa);
 
             string origem = AppDomain.CurrentDomain.BaseDirectory;

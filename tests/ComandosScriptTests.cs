@@ -87,5 +87,21 @@ namespace dormeLio.SAT.Updater.Manual.Tests
             File.WriteAllText(config, semEmpresa.Replace("</appSettings>", Ambiente.Chave("empresa.id", "emp1") + "</appSettings>"));
             Assert.False((await new AtualizarAppConfigCommand(config).ExecuteAsync()).Success);
         }
+
+        [Fact]
+        public async Task AtualizarAppConfig_ConfigBaixadoSemAsChavesLocais_AsAcrescenta()
+        {
+            string config = Path.Combine(_ambiente.Instalacao, "dormeLio.SAT.UI.exe.config");
+            File.WriteAllText(config, "<configuration><appSettings>" + Ambiente.Chave("empresa.id", "emp1")
+                + Ambiente.Chave("empresa.subscription.id", "sub1") + Ambiente.Chave("assinaturaAC", "local") + "</appSettings></configuration>");
+            _ambiente.Servir("api/sub1/emp1/sat/config", "<configuration><appSettings>" + Ambiente.Chave("chaveNova", "servidor") + "</appSettings></configuration>");
+            ConfigurationConstants.UrlServidorUpdate = new Uri(_ambiente.Servidor).AbsoluteUri;
+
+            Assert.True((await new AtualizarAppConfigCommand(config).ExecuteAsync()).Success);
+            string novo = File.ReadAllText(config);
+            Assert.Contains(Ambiente.Chave("assinaturaAC", "local"), novo);
+            Assert.Contains(Ambiente.Chave("assinaturaAcSubstituida", "false"), novo);
+            Assert.Contains(Ambiente.Chave("usarImpressaoCompletaCupom", "true"), novo);
+        }
     }
 }

@@ -13,7 +13,7 @@ namespace dormeLio.SAT.Updater.Manual.Tests
         {
             using (var ambiente = new Ambiente())
             {
-                Directory.Delete(ambiente.Instalacao);
+                Directory.Delete(ambiente.Instalacao, true);
 
                 var (codigo, saida) = ambiente.Executar("\n");
 

@@ -59,6 +59,13 @@ namespace dormeLio.SAT.Updater.Manual.Helper
             Console.SetOut(this);
         }
 
+        public override void WriteLine()
+        {
+            // The base WriteLine() writes the new line char by char, which this writer does not
+            // pass on.
+            WriteLine(string.Empty);
+        }
+
         public override void Flush()
         {
             writer.Flush();

@@ -67,21 +67,30 @@ namespace dormeLio.SAT.Updater.Manual.Commands.ComandosScript.AppConfig.Atualiza
                     config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
                     settings = config.AppSettings.Settings;
 
+                    // Like the proxy keys below, these keys are added when the downloaded file
+                    // lacks them.
                     if (!string.IsNullOrEmpty(assinaturaAcOld))
                     {
-                        // Writing through the indexer assumes the downloaded file has this key; if
-                        // not, the null reference is caught as a failure and nothing is saved.
-                        settings["assinaturaAC"].Value = assinaturaAcOld;
+                        if (settings["assinaturaAC"] != null)
+                            settings["assinaturaAC"].Value = assinaturaAcOld;
+                        else
+                            settings.Add("assinaturaAC", assinaturaAcOld);
                     }
 
                     if (!string.IsNullOrEmpty(assinaturaAcSubstituida))
                     {
-                        settings["assinaturaAcSubstituida"].Value = assinaturaAcSubstituida;
+                        if (settings["assinaturaAcSubstituida"] != null)
+                            settings["assinaturaAcSubstituida"].Value = assinaturaAcSubstituida;
+                        else
+                            settings.Add("assinaturaAcSubstituida", assinaturaAcSubstituida);
                     }
 
                     if (!string.IsNullOrEmpty(usarImpressaoCompletaCupom))
                     {
-                        settings["usarImpressaoCompletaCupom"].Value = usarImpressaoCompletaCupom;
+                        if (settings["usarImpressaoCompletaCupom"] != null)
+                            settings["usarImpressaoCompletaCupom"].Value = usarImpressaoCompletaCupom;
+                        else
+                            settings.Add("usarImpressaoCompletaCupom", usarImpressaoCompletaCupom);
                     }
 
                     foreach (var campoExistente in camposExistentes)

@@ -62,7 +62,7 @@ namespace dormeLio.SAT.Updater.Manual.Commands.ComandosScript.Servico.PararServi
             {
                 Console.ForegroundColor = ConsoleColor.Red;
                 Console.WriteLine("Serviço " + NomeServico + " não encontrado. Mais detalhes:" + ex.Message);
-                result.Success = true;
+                result.Success = false;
             }
             catch (Win32Exception ex)
             {
