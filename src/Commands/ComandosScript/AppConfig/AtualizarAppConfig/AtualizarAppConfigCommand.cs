@@ -67,36 +67,27 @@ namespace dormeLio.SAT.Updater.Manual.Commands.ComandosScript.AppConfig.Atualiza
                     config = ConfigurationManager.OpenMappedExeConfiguration(fileMap, ConfigurationUserLevel.None);
                     settings = config.AppSettings.Settings;
 
-                    // Like the proxy keys below, these keys are added when the downloaded file
-                    // lacks them.
+                    // These keys go through the loop below, which adds them when the downloaded
+                    // file lacks them.
                     if (!string.IsNullOrEmpty(assinaturaAcOld))
                     {
-                        if (settings["assinaturaAC"] != null)
-                            settings["assinaturaAC"].Value = assinaturaAcOld;
-                        else
-                            settings.Add("assinaturaAC", assinaturaAcOld);
+                        camposExistentes.Add("assinaturaAC", assinaturaAcOld);
                     }
 
                     if (!string.IsNullOrEmpty(assinaturaAcSubstituida))
                     {
-                        if (settings["assinaturaAcSubstituida"] != null)
-                            settings["assinaturaAcSubstituida"].Value = assinaturaAcSubstituida;
-                        else
-                            settings.Add("assinaturaAcSubstituida", assinaturaAcSubstituida);
+                        camposExistentes.Add("assinaturaAcSubstituida", assinaturaAcSubstituida);
                     }
 
                     if (!string.IsNullOrEmpty(usarImpressaoCompletaCupom))
                     {
-                        if (settings["usarImpressaoCompletaCupom"] != null)
-                            settings["usarImpressaoCompletaCupom"].Value = usarImpressaoCompletaCupom;
-                        else
-                            settings.Add("usarImpressaoCompletaCupom", usarImpressaoCompletaCupom);
+                        camposExistentes.Add("usarImpressaoCompletaCupom", usarImpressaoCompletaCupom);
                     }
 
                     foreach (var campoExistente in camposExistentes)
                     {
-                        // Proxy keys are added when absent, so they survive even if the downloaded
-                        // file lacks them.
+                        // Keys are added when absent, so they survive even if the downloaded file
+                        // lacks them.
                         if(settings[campoExistente.Key] != null)
                             settings[campoExistente.Key].Value = campoExistente.Value;
                         else
