@@ -1,4 +1,3 @@
-using System.Security.Cryptography.X509Certificates;
 using dormeLio.SAT.Updater.Manual.Commands.Errors;
 using System.Threading.Tasks;
 
@@ -25,7 +24,7 @@ namespace dormeLio.SAT.Updater.Manual.Commands
                 result.Errors = ex.Errors;
             }
 
-            return await Task.FromResult(result);
+            return result;
         }
 
         protected abstract Task ExecuteCoreAsync(TResult result);

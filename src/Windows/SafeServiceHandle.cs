@@ -1,4 +1,3 @@
-using System.Security.Cryptography;
 using System.Runtime.ConstrainedExecution;
 using System.Security.Permissions;
 using Microsoft.Win32.SafeHandles;
