@@ -76,7 +76,7 @@ namespace dormeLio.SAT.Updater.Manual
 
             #region validação de atualização
 
-            string versaoPreConfigurada = System.Configuration.ConfigurationManager.AppSettings["VersaoPreConfigurada"];
+            string versaoPreConfigurada = ConfigurationManager.AppSettings["VersaoPreConfigurada"];
 
             // In auto-run the configured version is ignored. With no specificVersion argument the
             // version stays empty and UpdaterVersion falls back to "latest".

@@ -24,7 +24,7 @@ namespace dormeLio.SAT.Updater.Manual.Helper
         /// Cria um arquivo output para o console
         /// </summary>
         /// <param name="filePath">Caminho do arquivo em que o dump do console será feito.</param>
-        public ConsoleFileOutput(string filePath, TextWriter console, System.Text.Encoding encoding = null)
+        public ConsoleFileOutput(string filePath, TextWriter console, Encoding encoding = null)
         {
             // A null encoding keeps UTF-8.
             if (encoding != null)

@@ -113,10 +113,10 @@ namespace dormeLio.SAT.Updater.Manual.Windows
                     scHandle = null;
                 }
 
-                if (failureActions != System.IntPtr.Zero)
+                if (failureActions != IntPtr.Zero)
                 {
                     Marshal.FreeHGlobal(failureActions);
-                    failureActions = System.IntPtr.Zero;
+                    failureActions = IntPtr.Zero;
                 }
             }
         }

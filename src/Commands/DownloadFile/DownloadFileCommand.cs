@@ -124,7 +124,7 @@ namespace dormeLio.SAT.Updater.Manual.Commands.DownloadFile
         {
             _downloadCompleted = true;
 
-            progressBar.Report((double)1);
+            progressBar.Report(1);
 
             if (e.Error != null)
             {
@@ -142,13 +142,11 @@ namespace dormeLio.SAT.Updater.Manual.Commands.DownloadFile
         {
             if (!_downloadCompleted)
             {
-                var percentValue = ((double)e.ProgressPercentage / 100);
-
-                progressBar.Report(percentValue);
+                progressBar.Report((double)e.ProgressPercentage / 100);
             }
             else
             {
-                progressBar.Report((double)1);
+                progressBar.Report(1);
             }
         }
     }

@@ -174,7 +174,7 @@ namespace dormeLio.SAT.Updater.Manual.Commands.ComandosScript.Servico.IniciarSer
         /// Registers three restart-on-failure actions with 2, 4 and 6 second delays; the failure
         /// count is reset after one hour, which is 3600 seconds.
         /// </summary>
-        private void SetServiceRecoveryOptions(System.ServiceProcess.ServiceController sc)
+        private void SetServiceRecoveryOptions(ServiceController sc)
         {
             var recoveryList = new List<SC_ACTION>();
             // Delay is in milliseconds: 2 seconds gives 2000.

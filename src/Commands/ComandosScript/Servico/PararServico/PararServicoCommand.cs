@@ -56,7 +56,7 @@ namespace dormeLio.SAT.Updater.Manual.Commands.ComandosScript.Servico.PararServi
                         Console.WriteLine("O serviço " + NomeServico + " não pode ser parado. Status do serviço:" + service.Status.ToString());
                         result.Success = false;
                     }
-                };
+                }
             }
             catch (InvalidOperationException ex)
             {
